@@ -1,0 +1,5 @@
+public enum EBoostType
+{
+    Power,
+    Size
+}

@@ -1,0 +1,5 @@
+public enum ETerrainCategory
+{
+    Body,
+    End
+}

@@ -1,0 +1,8 @@
+public enum ETerrainType
+{
+    Medieval,
+    Western,
+    Modern,
+    SF,
+    Mix
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class OnLevelFinishEvent : GameEvent
+{
+}
+
+public class LevelManager : MonoSingleton<LevelManager>
+{
+    public ETerrainType LevelType;
+    public int TerrainCount;
+}
