@@ -14,8 +14,8 @@ public class Scene
     public const float DeltaTime = 0.02f, Speed = 30, TerrainSize = 60;
     public static readonly ETerrainType[] Eras = { ETerrainType.Medieval, ETerrainType.Western, ETerrainType.Modern, ETerrainType.SF };
 
-    public readonly DestructibleProfile[] Buildings = { Profile(5, 10, 2, EBoostType.Power), Profile(15, 30, 5, EBoostType.Power), Profile(60, 100, 10, EBoostType.Size) };
-    public readonly DestructibleProfile People = Profile(1, 5, 1, EBoostType.Size);
+    readonly DestructibleProfile[] _buildings = { Profile(5, 10, 2, EBoostType.Power), Profile(15, 30, 5, EBoostType.Power), Profile(60, 100, 10, EBoostType.Size) };
+    readonly DestructibleProfile _people = Profile(1, 5, 1, EBoostType.Size);
     public readonly Material[] Materials = { Material("Stone"), Material("Wood") };
     public readonly List<StartingTerrain> Starts = new List<StartingTerrain>();
     public readonly PlayerStats Stats;
@@ -68,10 +68,10 @@ public class Scene
         level.Size = TerrainSize;
         level.Type = type;
         level.Category = category;
-        for (int i = 0; i < Buildings.Length; i++)
+        for (int i = 0; i < _buildings.Length; i++)
         {
             var building = Child<DestructibleObject>("Building " + i, level.transform, new Vector3(4 * i - 4, 0, 10 + 15 * i));
-            building.Profile = Buildings[i];
+            building.Profile = _buildings[i];
             building.gameObject.AddComponent<BoxCollider>().isTrigger = true;
             building.particles = building.gameObject.AddComponent<ParticleSystem>();
             for (int j = 0; j < Materials.Length; j++)
@@ -83,7 +83,7 @@ public class Scene
             }
         }
         var people = Child<KillablePeople>("People", level.transform, new Vector3(2, 0, 35));
-        people.Profile = People;
+        people.Profile = _people;
         people.gameObject.AddComponent<BoxCollider>().isTrigger = true;
         people.gameObject.AddComponent<Animator>();
         for (int i = 0; i < 3; i++)

@@ -48,7 +48,7 @@ namespace UnityEngine
 
         static GameObject Copy(GameObject source, Transform parent, Dictionary<Object, Object> map)
         {
-            var copy = new GameObject(source.name, source.transform.GetType()) { tag = source.tag, active = false };
+            var copy = new GameObject(source.name, source.transform.GetType()) { tag = source.tag };
             var transform = copy.transform;
             transform.SetParent(parent, false);
             transform.localPosition = source.transform.localPosition;
