@@ -47,7 +47,7 @@ void Watch()
     }
     var window = scene.Terrain.CurrentTerrains;
     Report(window, $"window: pieces #{window.First().TerrainIndex} to #{window.Last().TerrainIndex}");
-    foreach (var level in scene.Terrain.CurrentTerrains)
+    foreach (var level in window)
     {
         Report(level, $"piece {level.gameObject.name}: {level.Type} {level.Category} #{level.TerrainIndex} at {level.transform.position}, scale {level.transform.localScale.x}");
         foreach (var collectible in level.GetComponentsInChildren<Collectible>(true))

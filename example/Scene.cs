@@ -106,10 +106,11 @@ public class Scene
         var touched = Terrain.CurrentTerrains.SelectMany(l => l.GetComponentsInChildren<DestructibleElement>())
             .Where(e => e.transform.position.z > from && e.transform.position.z <= to)
             .Where(e => e.GetComponent<Collider>().enabled && e.GetComponent<Collider>().isTrigger).ToList();
+        var collider = Player.GetComponent<Collider>();
         foreach (var element in touched)
         {
-            if (element is DestructibleObject building) building.OnTriggerEnter(Player.GetComponent<Collider>());
-            else ((KillablePeople)element).OnTriggerEnter(Player.GetComponent<Collider>());
+            if (element is DestructibleObject building) building.OnTriggerEnter(collider);
+            else ((KillablePeople)element).OnTriggerEnter(collider);
         }
         StandIn.RunFrame(DeltaTime);
         return touched;
