@@ -166,14 +166,8 @@ public class DestructibleObject : DestructibleElement
                 _colliders[i].isTrigger = true;
             }
             
-            // Rest positions are multiplied by the parent's current scale, so a level that has
-            // been scaled up places its shards at the same proportions.
-            Vector3 scale = GetParentScale();
             for (int i = 0; i < _childRB.Length; i++) {
-                _childRB[i].transform.localPosition = new Vector3(
-                    _shardPositions[i].x*scale.x, 
-                    _shardPositions[i].y*scale.y, 
-                    _shardPositions[i].z*scale.z);
+                _childRB[i].transform.localPosition = _shardPositions[i];
                 // _endPhysic is false only between Die and DestroyParts, so shards that were still
                 // flying also get their rotation, scale and kinematic state restored.
                 if (!_endPhysic) {
@@ -185,16 +179,6 @@ public class DestructibleObject : DestructibleElement
             }
         }
         IsReset = true;
-    }
-
-    private Vector3 GetParentScale()
-    {
-        if (Parent != null)
-        {
-            return Parent.transform.localScale;
-        }
-
-        return Vector3.one;
     }
 
     /// <summary>

@@ -12,6 +12,7 @@ public class KillablePeople : DestructibleElement, IPoolable
     Quaternion _localRot;
 
     bool _alive;
+    public bool IsReset = true;
 
     void OnEnable()
     {
@@ -41,6 +42,7 @@ public class KillablePeople : DestructibleElement, IPoolable
         OnDestroyedByPlayer();
         // The collider becomes solid after the hit, and Reset turns it back into a trigger.
         _alive = false;
+        IsReset = false;
         _collider.isTrigger = false;
     }
 
@@ -49,5 +51,6 @@ public class KillablePeople : DestructibleElement, IPoolable
         _collider.isTrigger = true;
         transform.localPosition = _localPos;
         transform.localRotation = _localRot;
+        IsReset = true;
     }
 }

@@ -39,7 +39,8 @@ public class TerrainLevel : MonoBehaviour, IPoolable
     }
 
     /// <summary>
-    /// A recycled level that still has a broken object gets fully reset before it is reused.
+    /// A recycled level that still has a broken object or a killed person gets fully reset before it
+    /// is reused.
     /// </summary>
     private void OnEnable() {
         Events.Instance.AddListener<OnResetGameEvent>(HandleResetGameEvent);
@@ -55,6 +56,14 @@ public class TerrainLevel : MonoBehaviour, IPoolable
                 break;
             }
         } 
+        for (int i = 0; i < _people.Length; i++)
+        {
+            if (!_people[i].IsReset)
+            {
+                Reset();
+                break;
+            }
+        }
     }
 
     private void OnDisable()

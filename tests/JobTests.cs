@@ -203,7 +203,7 @@ public class JobTests
     }
 
     [Fact]
-    public void APooledLevelThatComesBackWithBrokenObjectsIsReset()
+    public void APooledLevelThatComesBackWithBrokenObjectsOrKilledPeopleIsReset()
     {
         var scene = Start();
         var piece = scene.Terrain.CurrentTerrains[0];
@@ -213,5 +213,11 @@ public class JobTests
         Assert.True(building.IsReset && building.gameObject.activeSelf);
         Assert.True(building.GetComponent<Collider>().enabled && building.GetComponent<Collider>().isTrigger);
         Assert.All(building.GetComponentsInChildren<Rigidbody>(), s => Assert.False(s.GetComponent<Collider>().enabled));
+
+        var weak = Start();
+        weak.Stats.Power = 0;
+        var people = weak.Terrain.CurrentTerrains[0].GetComponentsInChildren<KillablePeople>()[0];
+        RunTo(weak, 121);
+        Assert.True(people.GetComponent<Collider>().isTrigger);
     }
 }
